@@ -2,21 +2,21 @@ using System;
 using PDFMerge;
 unsafe partial class Module1
 {
-    internal static AFX_MSGMAP* aoy(CKCBusyProgressCtrl* ctrl)
+    internal static AFX_MSGMAP* GetMessageMap(CKCBusyProgressCtrl* ctrl)
     {
-        return aoz();
+        return GetBusyProgressCtrlMessageMap();
     }
-    internal static void apa(CKCBusyProgressCtrl* ctrl)
+    internal static void PreSubclassWindow(CKCBusyProgressCtrl* ctrl)
     {
-        btd((CWnd*)ctrl);
-        btr((CWnd*)ctrl);
-        apc(ctrl);
+        GetStyle((CWnd*)ctrl);
+        PreSubclassWindow((CWnd*)ctrl);
+        Recalc(ctrl);
     }
-    internal static void ape(CKCBusyProgressCtrl* ctrl, CDC* dc, CRect* rect)
+    internal static void DrawBackground(CKCBusyProgressCtrl* ctrl, CDC* dc, CRect* rect)
     {
-        bsy(dc, (tagRECT*)rect, (uint)*(int*)((byte*)ctrl + 212));
+        FillSolidRect(dc, (tagRECT*)rect, (uint)*(int*)((byte*)ctrl + 212));
     }
-    internal static void apg(CKCBusyProgressCtrl* ctrl, CDC* dc, CRect* rect)
+    internal static void DrawBlock(CKCBusyProgressCtrl* ctrl, CDC* dc, CRect* rect)
     {
         Rectangle(*(int*)((byte*)dc + 4), *(int*)rect, *(int*)((byte*)rect + (nint)4), *(int*)((byte*)rect + (nint)8), *(int*)((byte*)rect + (nint)12));
     }
@@ -25,9 +25,9 @@ unsafe partial class Module1
     /// selected back before the bitmap and the DC are released. Releasing them while the bitmap is
     /// still selected would fail.
     /// </summary>
-    internal static void apj(CKCBusyProgressCtrl* ctrl, uint nType, int cx, int cy)
+    internal static void OnSize(CKCBusyProgressCtrl* ctrl, uint nType, int cx, int cy)
     {
-        bsw((CWnd*)ctrl);
+        OnSize((CWnd*)ctrl);
         GetClientRect(*(int*)((byte*)ctrl + 32), (tagRECT*)((byte*)ctrl + 128));
         void* handle;
         CBitmap* bitmap;
@@ -43,9 +43,9 @@ unsafe partial class Module1
             {
                 handle = (void*)*(int*)((byte*)bitmap + 4);
             }
-            btf(memoryDC, handle);
-            btg((CGdiObject*)((byte*)ctrl + 248));
-            bte((CDC*)((byte*)ctrl + 232));
+            SelectObject(memoryDC, handle);
+            DeleteObject((CGdiObject*)((byte*)ctrl + 248));
+            DeleteDC((CDC*)((byte*)ctrl + 232));
         }
     }
     /// <summary>
@@ -53,7 +53,7 @@ unsafe partial class Module1
     /// Fill mode 1 uses the range field at 116 as the limit, fill mode 2 uses the product kept at
     /// 208, and any other mode leaves the limit at 0.
     /// </summary>
-    internal static void apk(CKCBusyProgressCtrl* ctrl)
+    internal static void StepIt(CKCBusyProgressCtrl* ctrl)
     {
         int limit = 0;
         if ((*(int*)((byte*)ctrl + 180) & 1) != 0)
@@ -113,7 +113,7 @@ unsafe partial class Module1
     /// Thread procedure for the busy animation. A null parameter returns 0xFFFFFFFF before any
     /// field is touched.
     /// </summary>
-    internal static uint apn(void* pParam)
+    internal static uint BusyThreadProc(void* pParam)
     {
         if (pParam == null)
         {
@@ -140,7 +140,7 @@ unsafe partial class Module1
         void* flags = (void*)((byte*)pParam + (nint)180);
         window = (void*)((byte*)pParam + (nint)32);
         delay = (void*)((byte*)pParam + (nint)176);
-        // Each pass does the same step-and-bounce as apk, asks for a repaint, then sleeps for the
+        // Each pass does the same step-and-bounce as StepIt, asks for a repaint, then sleeps for the
         // delay. A delay of zero makes the loop spin without pausing.
         do
         {
@@ -199,7 +199,7 @@ unsafe partial class Module1
     /// Resets the position and direction. For type 4 in state 1 the position starts at the end and
     /// moves down; everything else starts at 0 and moves +1.
     /// </summary>
-    internal static void apo(CKCBusyProgressCtrl* ctrl)
+    internal static void Reset(CKCBusyProgressCtrl* ctrl)
     {
         if (*(int*)((byte*)ctrl + 180) == 1)
         {
@@ -239,13 +239,13 @@ unsafe partial class Module1
         }
     }
     /// <summary>
-    /// The range and the value at 144 both go through apc so that dependent drawing state is
-    /// rebuilt before the repaint.
+    /// The number of blocks and the padding at 144 both go through Recalc so that dependent drawing
+    /// state is rebuilt before the repaint.
     /// </summary>
-    internal static int app(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnSetNumSteps(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         *(int*)((byte*)ctrl + 116) = (int)wParam;
-        apc(ctrl);
+        Recalc(ctrl);
         InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
         return 0;
     }
@@ -253,26 +253,26 @@ unsafe partial class Module1
     /// Sets the position directly without clamping. The next step brings it back into range in
     /// state 1.
     /// </summary>
-    internal static int apq(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnSetCurPos(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         *(int*)((byte*)ctrl + 124) = (int)wParam;
         InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
         InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
         return 0;
     }
-    internal static int apr(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnSetIBPad(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         *(int*)((byte*)ctrl + 144) = (int)wParam;
-        apc(ctrl);
+        Recalc(ctrl);
         InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
         return 0;
     }
-    internal static int aps(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnSetSpeed(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         *(int*)((byte*)ctrl + 176) = (int)wParam;
         return 0;
     }
-    internal static int apt(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnSetRange(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         *(uint*)((byte*)ctrl + 184) = wParam;
         *(int*)((byte*)ctrl + 188) = lParam;
@@ -282,9 +282,9 @@ unsafe partial class Module1
     /// Changes state only when the current state is 1 or 2. Entering state 2 resets the direction
     /// to +1.
     /// </summary>
-    internal static int apu(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnSetMode(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
-        apm(ctrl);
+        EndBusy(ctrl);
         int state = *(int*)((byte*)ctrl + 180);
         if (state >= 1 && state <= 2)
         {
@@ -296,19 +296,19 @@ unsafe partial class Module1
         }
         return 0;
     }
-    internal static int apv(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnStartBusy(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
-        apl(ctrl);
+        StartBusy(ctrl);
         return 0;
     }
-    internal static int apw(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnEndBusy(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
-        apm(ctrl);
+        EndBusy(ctrl);
         return 0;
     }
-    internal static int apx(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnStepIt(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
-        apk(ctrl);
+        StepIt(ctrl);
         InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
         return 0;
     }
@@ -316,7 +316,7 @@ unsafe partial class Module1
     /// Changing the type in state 1 also fixes the direction: +1 for type 2 and -1 for type 4.
     /// Other types keep the current direction.
     /// </summary>
-    internal static int apy(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnSetBusyType(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         *(int*)((byte*)ctrl + 196) = (int)wParam;
         if (*(int*)((byte*)ctrl + 180) == 1)
@@ -339,18 +339,18 @@ unsafe partial class Module1
     /// Fill mode changes apply only in state 1. The position is reset each time, and mode 2 also
     /// recomputes count*range.
     /// </summary>
-    internal static int apz(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnSetBusyFill(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         if (*(int*)((byte*)ctrl + 180) == 1)
         {
             *(int*)((byte*)ctrl + 200) = (int)wParam;
             if (wParam != 2)
             {
-                apo(ctrl);
+                Reset(ctrl);
             }
             else
             {
-                apo(ctrl);
+                Reset(ctrl);
                 *(int*)((byte*)ctrl + 208) = *(int*)((byte*)ctrl + 204) * *(int*)((byte*)ctrl + 116);
             }
         }
@@ -360,7 +360,7 @@ unsafe partial class Module1
     /// The new count takes effect only in state 1. In mode 2 the product at 208 is updated, for
     /// example 5 * 20 = 100.
     /// </summary>
-    internal static int aqa(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnSetGranularity(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         *(int*)((byte*)ctrl + 204) = (int)wParam;
         int fillMode = *(int*)((byte*)ctrl + 200);
@@ -368,61 +368,61 @@ unsafe partial class Module1
         {
             if (fillMode != 2)
             {
-                apo(ctrl);
+                Reset(ctrl);
             }
             else
             {
-                apo(ctrl);
+                Reset(ctrl);
                 *(int*)((byte*)ctrl + 208) = *(int*)((byte*)ctrl + 116) * *(int*)((byte*)ctrl + 204);
             }
         }
         return 0;
     }
-    internal static int aqb(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnSetColBkg(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         *(int*)((byte*)ctrl + 212) = (int)wParam;
         InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
         return 0;
     }
-    internal static int aqc(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnSetColBFace(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         *(int*)((byte*)ctrl + 216) = (int)wParam;
         InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
         return 0;
     }
-    internal static int aqd(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnSetColBEdge(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         *(int*)((byte*)ctrl + 220) = (int)wParam;
         InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
         return 0;
     }
-    internal static int aqe(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnSetColBFaceHi(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         *(int*)((byte*)ctrl + 224) = (int)wParam;
         InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
         return 0;
     }
-    internal static int aqf(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnSetColBEdgeHi(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         *(int*)((byte*)ctrl + 228) = (int)wParam;
         InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
         return 0;
     }
-    internal static int aqg(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnRecalc(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
-        apc(ctrl);
+        Recalc(ctrl);
         return 0;
     }
-    internal static int aqh(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnReset(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
-        apo(ctrl);
+        Reset(ctrl);
         return 0;
     }
     /// <summary>
     /// A nonzero wParam switches to the system button-face color (COLOR_BTNFACE, 15) and overwrites
     /// any background color already set.
     /// </summary>
-    internal static int aqi(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
+    internal static int OnUseSysCol(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         int flag;
         if (wParam == 0)
@@ -445,16 +445,16 @@ unsafe partial class Module1
     /// <summary>
     /// On a system color change, refresh the background only when the system color is in use.
     /// </summary>
-    internal static void aqj(CKCBusyProgressCtrl* ctrl)
+    internal static void OnSysColorChange(CKCBusyProgressCtrl* ctrl)
     {
-        bsv((CWnd*)ctrl);
+        OnSysColorChange((CWnd*)ctrl);
         if (*(byte*)((byte*)ctrl + 192) != 0)
         {
             *(int*)((byte*)ctrl + 212) = (int)GetSysColor(15);
             InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
         }
     }
-    internal static void aqk(CKCBusyProgressCtrl* ctrl, int nType)
+    internal static void SetBusyType(CKCBusyProgressCtrl* ctrl, int nType)
     {
         *(int*)((byte*)ctrl + 196) = nType;
         if (*(int*)((byte*)ctrl + 180) == 1)
@@ -472,51 +472,51 @@ unsafe partial class Module1
             }
         }
     }
-    internal static void aql(CKCBusyProgressCtrl* ctrl, int nFill)
+    internal static void SetBusyFill(CKCBusyProgressCtrl* ctrl, int nFill)
     {
         if (*(int*)((byte*)ctrl + 180) == 1)
         {
             *(int*)((byte*)ctrl + 200) = nFill;
             if (nFill != 2)
             {
-                apo(ctrl);
+                Reset(ctrl);
             }
             else
             {
-                apo(ctrl);
+                Reset(ctrl);
                 *(int*)((byte*)ctrl + 208) = *(int*)((byte*)ctrl + 204) * *(int*)((byte*)ctrl + 116);
             }
         }
     }
-    internal static int aqq(CRect* rect)
+    internal static int Width(CRect* rect)
     {
         return *(int*)((byte*)rect + (nint)8) - *(int*)rect;
     }
-    internal static void aqw(CObject* obj, CArchive* ar)
+    internal static void Serialize(CObject* obj, CArchive* ar)
     {
     }
-    internal static void aqx(CObject* obj)
+    internal static void AssertValid(CObject* obj)
     {
     }
-    internal static void aqy(CObject* obj, CDumpContext* dc)
+    internal static void Dump(CObject* obj, CDumpContext* dc)
     {
     }
-    internal static void aqz(CWnd* window, CDataExchange* pDX)
+    internal static void DoDataExchange(CWnd* window, CDataExchange* pDX)
     {
     }
-    internal static void ara(CWnd* window)
+    internal static void DisableWindow(CWnd* window)
     {
         EnableWindow(*(int*)((byte*)window + 32), 0);
     }
-    internal static void arb(CWnd* window)
+    internal static void EnableWindow(CWnd* window)
     {
         EnableWindow(*(int*)((byte*)window + 32), 1);
     }
-    internal static CRuntimeClass* ard()
+    internal static CRuntimeClass* GetDialogPDFPropertiesBaseClass()
     {
-        return bud();
+        return GetDialogClass();
     }
-    internal static void arj(CDialogPDFProperties* dialog, CDataExchange* pDX)
+    internal static void DoDataExchange(CDialogPDFProperties* dialog, CDataExchange* pDX)
     {
         DDX_Control(pDX, 1020, (CWnd*)((byte*)dialog + (nint)184));
         DDX_Control(pDX, 1021, (CWnd*)((byte*)dialog + (nint)300));
@@ -524,30 +524,30 @@ unsafe partial class Module1
         DDX_Control(pDX, 1023, (CWnd*)((byte*)dialog + (nint)532));
         DDX_Control(pDX, 1012, (CWnd*)((byte*)dialog + (nint)648));
     }
-    internal static AFX_MSGMAP* ark(CDialogPDFProperties* dialog)
+    internal static AFX_MSGMAP* GetMessageMap(CDialogPDFProperties* dialog)
     {
-        return arl();
+        return GetDialogPDFPropertiesMessageMap();
     }
     /// <summary>
     /// Forwards to the 16-bit template ID overload. IDs above 65535 are truncated.
     /// </summary>
-    internal static int arq(CDialog* dialog, uint nIDTemplate, CWnd* pParentWnd)
+    internal static int Create(CDialog* dialog, uint nIDTemplate, CWnd* pParentWnd)
     {
-        return arq(dialog, (ushort)nIDTemplate, pParentWnd);
+        return Create(dialog, (ushort)nIDTemplate, pParentWnd);
     }
-    internal static AFX_MSGMAP* arv(CPDFMergeSplitApp* app)
+    internal static AFX_MSGMAP* GetMessageMap(CPDFMergeSplitApp* app)
     {
-        return arw();
+        return GetAppMessageMap();
     }
     /// <summary>
     /// OLE is shut down before the base exit runs, and the base result is returned as the exit
     /// code.
     /// </summary>
-    internal static int asd(CPDFMergeSplitApp* app)
+    internal static int ExitInstance(CPDFMergeSplitApp* app)
     {
         AfxOleTerm(0);
-        ash(app);
-        return buo((CWinAppEx*)app);
+        CleanUp(app);
+        return ExitInstance((CWinAppEx*)app);
     }
     internal static void asi(CPDFMergeSplitApp* app)
     {
@@ -561,47 +561,47 @@ unsafe partial class Module1
     internal static void asp(CWinAppEx* app)
     {
     }
-    internal static int asq(CWinAppEx* app, CWnd* window)
+    internal static int OnWorkspaceIdle(CWinAppEx* app, CWnd* window)
     {
         return 0;
     }
-    internal static uint asr(CWinApp* app)
+    internal static uint GetApplicationRecoveryPingInterval(CWinApp* app)
     {
         return 5000;
     }
-    internal static void* ass(CWinApp* app)
+    internal static void* GetApplicationRecoveryParameter(CWinApp* app)
     {
         return null;
     }
-    internal static uint ast(CWinApp* app)
+    internal static uint GetApplicationRestartFlags(CWinApp* app)
     {
         return 0;
     }
-    internal static int asu(CWinApp* app)
+    internal static int RestoreAutosavedFilesAtRestart(CWinApp* app)
     {
         return *(int*)((byte*)app + 172) & 32;
     }
-    internal static int asv(CWinApp* app)
+    internal static int ReopenPreviousFilesAtRestart(CWinApp* app)
     {
         return *(int*)((byte*)app + 172) & 16;
     }
-    internal static int asw(CWinApp* app)
+    internal static int SupportsAutosaveAtInterval(CWinApp* app)
     {
         return *(int*)((byte*)app + 172) & 8;
     }
-    internal static int asx(CWinApp* app)
+    internal static int SupportsAutosaveAtRestart(CWinApp* app)
     {
         return *(int*)((byte*)app + 172) & 4;
     }
-    internal static int asy(CWinApp* app)
+    internal static int SupportsApplicationRecovery(CWinApp* app)
     {
         return *(int*)((byte*)app + 172) & 2;
     }
-    internal static int asz(CWinApp* app)
+    internal static int SupportsRestartManager(CWinApp* app)
     {
         return *(int*)((byte*)app + 172) & 1;
     }
-    internal static CMFCToolTipInfo* atb(CMFCToolTipInfo* info)
+    internal static CMFCToolTipInfo* Construct(CMFCToolTipInfo* info)
     {
         *(int*)info = 0;
         *(int*)((byte*)info + 4) = 1;
@@ -618,21 +618,21 @@ unsafe partial class Module1
         *(int*)((byte*)info + 48) = -1;
         return info;
     }
-    internal static void atc(void* p)
+    internal static void delete(void* p)
     {
-        delete(p);
+        free(p);
     }
-    internal static CRuntimeClass* ate()
+    internal static CRuntimeClass* GetDocBaseClass()
     {
-        return bvv();
+        return GetDocumentClass();
     }
     /// <summary>
     /// Normalizes any nonzero base result to exactly 1.
     /// </summary>
-    internal static int atk(CPDFMergeSplitDoc* document)
+    internal static int OnNewDocument(CPDFMergeSplitDoc* document)
     {
         int result;
-        if (bvs((CDocument*)document) != 0)
+        if (OnNewDocument((CDocument*)document) != 0)
         {
             result = 1;
         }
@@ -642,7 +642,7 @@ unsafe partial class Module1
         }
         return result;
     }
-    internal static void atl(CPDFMergeSplitDoc* document, CArchive* ar)
+    internal static void Serialize(CPDFMergeSplitDoc* document, CArchive* ar)
     {
     }
     internal static void atm(CDocument* document)
@@ -660,11 +660,11 @@ unsafe partial class Module1
     internal static void atq(CDocument* document)
     {
     }
-    internal static void atr(CDocument* document, int bModified)
+    internal static void SetModifiedFlag(CDocument* document, int bModified)
     {
         *(int*)((byte*)document + 72) = bModified;
     }
-    internal static int ats(CDocument* document)
+    internal static int IsModified(CDocument* document)
     {
         return *(int*)((byte*)document + 72);
     }
@@ -675,7 +675,7 @@ unsafe partial class Module1
     {
         return (void*)*(int*)((byte*)adapter + (nint)8);
     }
-    internal static int auj(ATL.IDocument* document)
+    internal static int AddRef(ATL.IDocument* document)
     {
         return InterlockedIncrement((int*)((byte*)document + 4));
     }
@@ -683,7 +683,7 @@ unsafe partial class Module1
     /// If construction throws, the raw allocation is freed by the unwind path. A null allocation
     /// yields a null view.
     /// </summary>
-    internal static CObject* aun()
+    internal static CObject* CreateViewObject()
     {
         CPDFMergeSplitView* memory = (CPDFMergeSplitView*)@new(188);
         bool constructed = false;
@@ -692,7 +692,7 @@ unsafe partial class Module1
         {
             if (memory != null)
             {
-                view = aut(memory);
+                view = Construct(memory);
             }
             else
             {
@@ -704,31 +704,31 @@ unsafe partial class Module1
         {
             if (!constructed)
             {
-                ___CxxCallUnwindDelDtor((delegate*<void*, void>)&atc, (void*)memory);
+                ___CxxCallUnwindDelDtor((delegate*<void*, void>)&delete, (void*)memory);
             }
         }
         return (CObject*)view;
     }
-    internal static CRuntimeClass* auo()
+    internal static CRuntimeClass* GetViewBaseClass()
     {
-        return bwt();
+        return GetViewClass();
     }
-    internal static AFX_MSGMAP* aur(CPDFMergeSplitView* view)
+    internal static AFX_MSGMAP* GetMessageMap(CPDFMergeSplitView* view)
     {
-        return aus();
+        return GetViewMessageMap();
     }
-    internal static int auw(CPDFMergeSplitView* view, tagCREATESTRUCTA* cs)
+    internal static int PreCreateWindow(CPDFMergeSplitView* view, tagCREATESTRUCTA* cs)
     {
-        return bwm((CView*)view, cs);
+        return PreCreateWindow((CView*)view, cs);
     }
-    internal static void aux(CPDFMergeSplitView* view, CDC* pDC)
+    internal static void OnDraw(CPDFMergeSplitView* view, CDC* pDC)
     {
     }
     /// <summary>
     /// Destroys every element, frees the buffer, and zeroes both the size and the capacity. An
     /// array with no buffer only has its counts zeroed.
     /// </summary>
-    internal static void avk(bw* array)
+    internal static void RemoveAll(CArray<ListItemData>* array)
     {
         if (*(int*)((byte*)array + 4) != 0)
         {
@@ -740,12 +740,12 @@ unsafe partial class Module1
                 offset = 0;
                 do
                 {
-                    aum((ListItemData*)(*(int*)((byte*)array + 4) + offset));
+                    Destruct((ListItemData*)(*(int*)((byte*)array + 4) + offset));
                     index = index + 1;
                     offset = offset + 36;
                 } while (index < *(int*)((byte*)array + 8));
             }
-            btp((uint)*(int*)((byte*)array + 4));
+            free((uint)*(int*)((byte*)array + 4));
             *(int*)((byte*)array + 4) = 0;
         }
         *(int*)((byte*)array + 12) = 0;
@@ -754,7 +754,7 @@ unsafe partial class Module1
     /// <summary>
     /// Bounds-checked access. An index outside [0, size) throws instead of returning a pointer.
     /// </summary>
-    internal static ListItemData* avl(bw* array, int nIndex)
+    internal static ListItemData* ElementAt(CArray<ListItemData>* array, int nIndex)
     {
         if (nIndex >= 0 && nIndex < *(int*)((byte*)array + 8))
         {
@@ -767,7 +767,7 @@ unsafe partial class Module1
     /// Removes nCount items starting at nIndex. Each removed item is destroyed first, then the tail
     /// is shifted down over them.
     /// </summary>
-    internal static void avn(bw* array, int nIndex, int nCount)
+    internal static void RemoveAt(CArray<ListItemData>* array, int nIndex, int nCount)
     {
         int end = nIndex + nCount;
         bool removed = false;
@@ -789,7 +789,7 @@ unsafe partial class Module1
                     remaining = nCount;
                     do
                     {
-                        aum((ListItemData*)(*(int*)((byte*)array + 4) + offset));
+                        Destruct((ListItemData*)(*(int*)((byte*)array + 4) + offset));
                         offset = offset + 36;
                         remaining = remaining - 1;
                     } while ((uint)remaining > 0u);
@@ -801,7 +801,7 @@ unsafe partial class Module1
                     // The regions overlap, so this must be a move and not a copy. Moving 3 items
                     // after removal at index 2 shifts 108 bytes from offset end*36 down to offset
                     // 72.
-                    avu((void*)(nIndex * 36 + data), bytes, (void*)(end * 36 + data), bytes);
+                    CheckedMemmove((void*)(nIndex * 36 + data), bytes, (void*)(end * 36 + data), bytes);
                 }
                 *(int*)((byte*)array + 8) -= nCount;
                 removed = true;
@@ -816,24 +816,24 @@ unsafe partial class Module1
     /// When storing, the count is written before the elements. When loading, the count is read
     /// first and the array is resized to it, so the element read that follows has room.
     /// </summary>
-    internal static void avp(bw* array, CArchive* archive)
+    internal static void Serialize(CArray<ListItemData>* array, CArchive* archive)
     {
         if ((*(int*)((byte*)archive + 24) & 1) == 0)
         {
-            bwa(archive, (uint)*(int*)((byte*)array + 8));
+            WriteCount(archive, (uint)*(int*)((byte*)array + 8));
         }
         else
         {
-            uint count = bvz(archive);
-            avr(array, (int)count, -1);
+            uint count = ReadCount(archive);
+            SetSize(array, (int)count, -1);
         }
-        avs(archive, (ListItemData*)*(int*)((byte*)array + 4), *(int*)((byte*)array + 8));
+        SerializeElements(archive, (ListItemData*)*(int*)((byte*)array + 4), *(int*)((byte*)array + 8));
     }
     /// <summary>
     /// Reads or writes elements as raw 36-byte blocks. Bit 1 of the archive mode selects loading. A
     /// nonzero count with a null buffer throws before any I/O.
     /// </summary>
-    internal static void avs(CArchive* ar, ListItemData* pElements, int nCount)
+    internal static void SerializeElements(CArchive* ar, ListItemData* pElements, int nCount)
     {
         if (nCount != 0 && pElements == null)
         {
@@ -862,7 +862,7 @@ unsafe partial class Module1
                         chunk = 59652323u;
                     }
                     bytes = chunk * 36u;
-                    bvy(ar, (void*)current, bytes);
+                    Write(ar, (void*)current, bytes);
                     remaining -= chunk;
                     current = (ListItemData*)((byte*)current + bytes);
                 } while (remaining > 0u);
@@ -887,7 +887,7 @@ unsafe partial class Module1
                     bytes = chunk * 36u;
                     // A short read throws an archive exception rather than leaving a partly filled
                     // element.
-                    if (bvx(ar, (void*)current, bytes) != bytes)
+                    if (Read(ar, (void*)current, bytes) != bytes)
                     {
                         AfxThrowArchiveException(3, 0);
                         break;
@@ -902,7 +902,7 @@ unsafe partial class Module1
     /// memcpy_s wrapper. Success and STRUNCATE (80) pass, ENOMEM (12) becomes a memory exception,
     /// and any other error becomes an invalid-argument exception.
     /// </summary>
-    internal static void avt(void* _S1, uint _S1max, void* _S2, uint _N)
+    internal static void CheckedMemcpy(void* _S1, uint _S1max, void* _S2, uint _N)
     {
         switch (memcpy_s(_S1, _S1max, _S2, _N))
         {
@@ -921,9 +921,9 @@ unsafe partial class Module1
     {
     }
     /// <summary>
-    /// The same error mapping as avt, but for memmove_s, which allows overlapping ranges.
+    /// The same error mapping as CheckedMemcpy, but for memmove_s, which allows overlapping ranges.
     /// </summary>
-    internal static void avu(void* _S1, uint _S1max, void* _S2, uint _N)
+    internal static void CheckedMemmove(void* _S1, uint _S1max, void* _S2, uint _N)
     {
         switch (memmove_s(_S1, _S1max, _S2, _N))
         {
@@ -938,16 +938,16 @@ unsafe partial class Module1
             break;
         }
     }
-    internal static int avw(CListCtrl* list)
+    internal static int GetItemCount(CListCtrl* list)
     {
         return SendMessageA(*(int*)((byte*)list + 32), 4100, 0, 0);
     }
-    internal static int avx(CListCtrl* list, int nCol, int cx)
+    internal static int SetColumnWidth(CListCtrl* list, int nCol, int cx)
     {
         // LVM_SETCOLUMNWIDTH. Only the low 16 bits of the width are sent.
         return (int)SendMessageA(*(int*)((byte*)list + 32), 4126, (uint)nCol, (ushort)cx);
     }
-    internal static void avy(CWnd* window, CFont* pFont, int bRedraw)
+    internal static void SetFont(CWnd* window, CFont* pFont, int bRedraw)
     {
         void* handle;
         if (pFont == null)
@@ -961,11 +961,11 @@ unsafe partial class Module1
         // WM_SETFONT. A null font sends a null handle.
         SendMessageA(*(int*)((byte*)window + 32), 48, handle, bRedraw);
     }
-    internal static CRuntimeClass* avz()
+    internal static CRuntimeClass* GetDialogConvertBaseClass()
     {
-        return bud();
+        return GetDialogClass();
     }
-    internal static void awe(CDialogConvert* dialog, CDataExchange* pDX)
+    internal static void DoDataExchange(CDialogConvert* dialog, CDataExchange* pDX)
     {
         DDX_Control(pDX, 1000, (CWnd*)((byte*)dialog + (nint)464));
         DDX_Control(pDX, 1001, (CWnd*)((byte*)dialog + (nint)200));
@@ -978,56 +978,56 @@ unsafe partial class Module1
     }
     /// <summary>
     /// Sets up the convert dialog's busy bar. The order matters: range and count are set before the
-    /// fill mode so that aql can compute the product at 208.
+    /// fill mode so that SetBusyFill can compute the product at 208.
     /// </summary>
-    internal static int awj(CDialogConvert* dialog)
+    internal static int OnInitDialog(CDialogConvert* dialog)
     {
-        btx((CDialog*)dialog);
+        OnInitDialog((CDialog*)dialog);
         pDialog = dialog;
         *(int*)((byte*)dialog + 376) = 250;
         CDialogConvert* progress = (CDialogConvert*)((byte*)dialog + (nint)200);
         *(int*)((byte*)progress + 184) = -100;
         *(int*)((byte*)progress + 188) = 100;
         *(int*)((byte*)progress + 144) = 1;
-        apc((CKCBusyProgressCtrl*)progress);
+        Recalc((CKCBusyProgressCtrl*)progress);
         *(int*)((byte*)progress + 116) = 20;
-        apc((CKCBusyProgressCtrl*)progress);
+        Recalc((CKCBusyProgressCtrl*)progress);
         *(int*)((byte*)progress + 204) = 5;
-        aql((CKCBusyProgressCtrl*)progress, *(int*)((byte*)progress + 200));
-        // aql only applies in state 1. In any other state these calls leave the fill and type
+        SetBusyFill((CKCBusyProgressCtrl*)progress, *(int*)((byte*)progress + 200));
+        // SetBusyFill only applies in state 1. In any other state these calls leave the fill and type
         // unchanged.
-        aql((CKCBusyProgressCtrl*)progress, 1);
-        aqk((CKCBusyProgressCtrl*)progress, 1);
+        SetBusyFill((CKCBusyProgressCtrl*)progress, 1);
+        SetBusyType((CKCBusyProgressCtrl*)progress, 1);
         // Starts the animation after all settings are in place.
-        apl((CKCBusyProgressCtrl*)progress);
+        StartBusy((CKCBusyProgressCtrl*)progress);
         return 1;
     }
-    internal static CRuntimeClass* awk()
+    internal static CRuntimeClass* GetFECFileDialogBaseClass()
     {
-        return bxg();
+        return GetFileDialogClass();
     }
-    internal static int awq(CFECFileDialog* dialog)
+    internal static int OnInitDialog(CFECFileDialog* dialog)
     {
-        return btx((CDialog*)dialog);
+        return OnInitDialog((CDialog*)dialog);
     }
     /// <summary>
     /// Shows the file dialog. Any buffer kept from a previous run is freed first so the two
     /// pointers never point at freed memory.
     /// </summary>
-    internal static int awr(CFECFileDialog* dialog)
+    internal static int DoModal(CFECFileDialog* dialog)
     {
         int result;
         uint buffer = *(uint*)((byte*)dialog + (nint)524);
         if (buffer != 0)
         {
-            btp(buffer);
+            free(buffer);
             *(int*)((byte*)dialog + (nint)524) = 0;
-            btp(*(uint*)((byte*)dialog + (nint)520));
+            free(*(uint*)((byte*)dialog + (nint)520));
             *(int*)((byte*)dialog + (nint)520) = 0;
         }
-        *(int*)((byte*)ccm((CFileDialog*)dialog) + (nint)28) = *(int*)((byte*)dialog + (nint)528);
-        *(int*)((byte*)ccm((CFileDialog*)dialog) + (nint)32) = 65535;
-        result = bxd((CFileDialog*)dialog);
+        *(int*)((byte*)GetOFN((CFileDialog*)dialog) + (nint)28) = *(int*)((byte*)dialog + (nint)528);
+        *(int*)((byte*)GetOFN((CFileDialog*)dialog) + (nint)32) = 65535;
+        result = DoModal((CFileDialog*)dialog);
         // FNERR_BUFFERTOOSMALL (12291) with a buffer already filled by this dialog is treated as
         // IDOK, so a large multi-file selection is not lost as a cancel.
         if (result == 2 && CommDlgExtendedError() == 12291 && *(int*)((byte*)dialog + (nint)524) != 0)
@@ -1041,10 +1041,10 @@ unsafe partial class Module1
         return (CWinApp*)*(int*)((byte*)AfxGetModuleState() + 4);
     }
     /// <summary>
-    /// The same allocate-then-construct pattern as aun. Memory is freed only when construction does
-    /// not finish.
+    /// The same allocate-then-construct pattern as CreateViewObject. Memory is freed only when
+    /// construction does not finish.
     /// </summary>
-    internal static CObject* awx()
+    internal static CObject* CreateMainFrameObject()
     {
         CMainFrame* memory = (CMainFrame*)@new(7048);
         bool constructed = false;
@@ -1053,7 +1053,7 @@ unsafe partial class Module1
         {
             if (memory != null)
             {
-                frame = axd(memory);
+                frame = Construct(memory);
             }
             else
             {
@@ -1065,25 +1065,25 @@ unsafe partial class Module1
         {
             if (!constructed)
             {
-                ___CxxCallUnwindDelDtor((delegate*<void*, void>)&atc, (void*)memory);
+                ___CxxCallUnwindDelDtor((delegate*<void*, void>)&delete, (void*)memory);
             }
         }
         return (CObject*)frame;
     }
-    internal static CRuntimeClass* awy()
+    internal static CRuntimeClass* GetMainFrameBaseClass()
     {
-        return bzu();
+        return GetFrameWndExClass();
     }
-    internal static AFX_MSGMAP* axb(CMainFrame* frame)
+    internal static AFX_MSGMAP* GetMessageMap(CMainFrame* frame)
     {
-        return axc();
+        return GetMainFrameMessageMap();
     }
     /// <summary>
     /// If base validation fails, creation stops. Otherwise the window style is replaced outright.
     /// </summary>
-    internal static int axk(CMainFrame* frame, tagCREATESTRUCTA* cs)
+    internal static int PreCreateWindow(CMainFrame* frame, tagCREATESTRUCTA* cs)
     {
-        if (byd((CFrameWndEx*)frame, cs) == 0)
+        if (PreCreateWindow((CFrameWndEx*)frame, cs) == 0)
         {
             return 0;
         }
@@ -1094,21 +1094,21 @@ unsafe partial class Module1
     /// Minimum tracking size is 900 by 600. It is set before the base handler runs, which can still
     /// adjust it.
     /// </summary>
-    internal static void axo(CMainFrame* frame, tagMINMAXINFO* lpMMI)
+    internal static void OnGetMinMaxInfo(CMainFrame* frame, tagMINMAXINFO* lpMMI)
     {
         *(int*)((byte*)lpMMI + (nint)24) = 900;
         *(int*)((byte*)lpMMI + (nint)28) = 600;
-        bxo((CFrameWndEx*)frame, lpMMI);
+        OnGetMinMaxInfo((CFrameWndEx*)frame, lpMMI);
     }
-    internal static int axy(CFrameWndEx* frame, CDockablePane* pane)
+    internal static int OnCloseDockingPane(CFrameWndEx* frame, CDockablePane* pane)
     {
         return 1;
     }
-    internal static int axz(CFrameWndEx* frame, CPaneFrameWnd* paneFrame)
+    internal static int OnCloseMiniFrame(CFrameWndEx* frame, CPaneFrameWnd* paneFrame)
     {
         return 1;
     }
-    internal static int aya(CFrameWndEx* frame, CMFCPopupMenu* menu, CPane* pane)
+    internal static int OnTearOffMenu(CFrameWndEx* frame, CMFCPopupMenu* menu, CPane* pane)
     {
         return 1;
     }

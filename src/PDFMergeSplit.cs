@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using PDFMerge;
 unsafe partial class Module1
 {
-    /// <summary>The Convert dialog that is running, set by its OnInitDialog (awj).</summary>
+    /// <summary>The Convert dialog that is running, set by its OnInitDialog.</summary>
     internal static CDialogConvert* pDialog;
     static int busyTable, viewTable, frameTable;
     static AFX_MSGMAP* busyMessageMap, propertiesMessageMap, appMessageMap, viewMessageMap, frameMessageMap;
@@ -28,9 +28,9 @@ unsafe partial class Module1
     /// The busy progress control's constructor: its table and its defaults, busy mode with the
     /// system colour as the background.
     /// </summary>
-    internal static CKCBusyProgressCtrl* aox(CKCBusyProgressCtrl* ctrl)
+    internal static CKCBusyProgressCtrl* Construct(CKCBusyProgressCtrl* ctrl)
     {
-        *(int*)ctrl = ClassTable(ref busyTable, (nint)(delegate*<CKCBusyProgressCtrl*, AFX_MSGMAP*>)&aoy, (nint)(delegate*<CKCBusyProgressCtrl*, void>)&apa);
+        *(int*)ctrl = ClassTable(ref busyTable, (nint)(delegate*<CKCBusyProgressCtrl*, AFX_MSGMAP*>)&GetMessageMap, (nint)(delegate*<CKCBusyProgressCtrl*, void>)&PreSubclassWindow);
         *(int*)((byte*)ctrl + 116) = 10;
         *(int*)((byte*)ctrl + 120) = 1;
         *(int*)((byte*)ctrl + 124) = 0;
@@ -50,31 +50,31 @@ unsafe partial class Module1
         *(int*)((byte*)ctrl + 228) = 50 | 90 << 8 | 135 << 16;
         return ctrl;
     }
-    internal static AFX_MSGMAP* aoz()
+    internal static AFX_MSGMAP* GetBusyProgressCtrlMessageMap()
     {
         if (busyMessageMap == null)
         {
             delegate*<CKCBusyProgressCtrl*, uint, int, int>[] handlers =
             {
-                &app, &apq, &apr, &aps, &apt, &apu, &apv, &apw, &apx, &apy,
-                &apz, &aqa, &aqb, &aqc, &aqd, &aqe, &aqf, &aqg, &aqh, &aqi
+                &OnSetNumSteps, &OnSetCurPos, &OnSetIBPad, &OnSetSpeed, &OnSetRange, &OnSetMode, &OnStartBusy, &OnEndBusy, &OnStepIt, &OnSetBusyType,
+                &OnSetBusyFill, &OnSetGranularity, &OnSetColBkg, &OnSetColBFace, &OnSetColBEdge, &OnSetColBFaceHi, &OnSetColBEdgeHi, &OnRecalc, &OnReset, &OnUseSysCol
             };
             var entries = new List<nint>();
             for (int i = 0; i < handlers.Length; i++)
             {
                 entries.AddRange(new nint[] { 0x401 + i, AfxSig_lwl, (nint)handlers[i] });
             }
-            entries.AddRange(new nint[] { 5, AfxSig_vwii, (nint)(delegate*<CKCBusyProgressCtrl*, uint, int, int, void>)&apj });
-            entries.AddRange(new nint[] { 0x15, AfxSig_vv, (nint)(delegate*<CKCBusyProgressCtrl*, void>)&aqj });
+            entries.AddRange(new nint[] { 5, AfxSig_vwii, (nint)(delegate*<CKCBusyProgressCtrl*, uint, int, int, void>)&OnSize });
+            entries.AddRange(new nint[] { 0x15, AfxSig_vv, (nint)(delegate*<CKCBusyProgressCtrl*, void>)&OnSysColorChange });
             busyMessageMap = BEGIN_MESSAGE_MAP(0, entries.ToArray());
         }
         return busyMessageMap;
     }
     /// <summary>
-    /// Recalc. An empty cached client rect is filled from the window first; each block is as high
+    /// An empty cached client rect is filled from the window first; each block is as high
     /// as the rect, and the blocks with their padding share its width.
     /// </summary>
-    internal static void apc(CKCBusyProgressCtrl* ctrl)
+    internal static void Recalc(CKCBusyProgressCtrl* ctrl)
     {
         int* rect = (int*)((byte*)ctrl + 128);
         if (rect[2] <= rect[0] || rect[3] <= rect[1])
@@ -86,23 +86,24 @@ unsafe partial class Module1
         *(double*)((byte*)ctrl + 152) = rect[3] - rect[1];
     }
     /// <summary>
-    /// Start: in busy mode only, ends any running animation and starts apn on a new thread.
+    /// In busy mode only, ends any running animation and starts BusyThreadProc on a new thread.
     /// </summary>
-    internal static void apl(CKCBusyProgressCtrl* ctrl)
+    internal static void StartBusy(CKCBusyProgressCtrl* ctrl)
     {
         if ((*(int*)((byte*)ctrl + 180) & 1) != 0)
         {
             if (*(int*)((byte*)ctrl + 168) != 0)
             {
-                apm(ctrl);
+                EndBusy(ctrl);
             }
-            *(int*)((byte*)ctrl + 168) = (int)AfxBeginThread(&apn, ctrl);
+            *(int*)((byte*)ctrl + 168) = (int)AfxBeginThread(&BusyThreadProc, ctrl);
         }
     }
     /// <summary>
-    /// End: clears the running flag so that apn leaves its loop, and waits at most two steps for it.
+    /// Clears the running flag so that BusyThreadProc leaves its loop, and waits at most two steps
+    /// for it.
     /// </summary>
-    internal static void apm(CKCBusyProgressCtrl* ctrl)
+    internal static void EndBusy(CKCBusyProgressCtrl* ctrl)
     {
         byte* thread = (byte*)(uint)*(int*)((byte*)ctrl + 168);
         if (thread != null)
@@ -116,7 +117,7 @@ unsafe partial class Module1
         }
     }
     /// <summary>The properties dialog's message map: no handlers of its own.</summary>
-    internal static AFX_MSGMAP* arl()
+    internal static AFX_MSGMAP* GetDialogPDFPropertiesMessageMap()
     {
         if (propertiesMessageMap == null)
         {
@@ -126,13 +127,13 @@ unsafe partial class Module1
     }
     /// <summary>The Convert dialog's constructor: the busy bar at +200; the list control at +464
     /// stays zeroed.</summary>
-    internal static CDialogConvert* awd(CDialogConvert* dialog)
+    internal static CDialogConvert* Construct(CDialogConvert* dialog)
     {
-        aox((CKCBusyProgressCtrl*)((byte*)dialog + 200));
+        Construct((CKCBusyProgressCtrl*)((byte*)dialog + 200));
         return dialog;
     }
     /// <summary>The app's message map: no handlers of its own.</summary>
-    internal static AFX_MSGMAP* arw()
+    internal static AFX_MSGMAP* GetAppMessageMap()
     {
         if (appMessageMap == null)
         {
@@ -144,15 +145,15 @@ unsafe partial class Module1
     /// The app's own clean-up on exit. The app holds nothing beyond what the base ExitInstance
     /// releases, so there is nothing to do.
     /// </summary>
-    internal static void ash(CPDFMergeSplitApp* app)
+    internal static void CleanUp(CPDFMergeSplitApp* app)
     {
     }
     /// <summary>ListItemData's destructor: the records are raw bytes that own nothing.</summary>
-    internal static void aum(ListItemData* item)
+    internal static void Destruct(ListItemData* item)
     {
     }
     /// <summary>The view's message map: no handlers of its own.</summary>
-    internal static AFX_MSGMAP* aus()
+    internal static AFX_MSGMAP* GetViewMessageMap()
     {
         if (viewMessageMap == null)
         {
@@ -160,9 +161,9 @@ unsafe partial class Module1
         }
         return viewMessageMap;
     }
-    internal static CPDFMergeSplitView* aut(CPDFMergeSplitView* view)
+    internal static CPDFMergeSplitView* Construct(CPDFMergeSplitView* view)
     {
-        *(int*)view = ClassTable(ref viewTable, (nint)(delegate*<CPDFMergeSplitView*, AFX_MSGMAP*>)&aur, 0);
+        *(int*)view = ClassTable(ref viewTable, (nint)(delegate*<CPDFMergeSplitView*, AFX_MSGMAP*>)&GetMessageMap, 0);
         return view;
     }
     /// <summary>
@@ -170,7 +171,7 @@ unsafe partial class Module1
     /// zero-fills items in place, and a larger one moves the items into a buffer grown by the
     /// grow-by (or size/8 within 4..1024 where that is 0).
     /// </summary>
-    internal static void avr(bw* array, int nNewSize, int nGrowBy)
+    internal static void SetSize(CArray<ListItemData>* array, int nNewSize, int nGrowBy)
     {
         if (nNewSize < 0)
         {
@@ -189,9 +190,9 @@ unsafe partial class Module1
             {
                 for (int index = 0; index < size; index++)
                 {
-                    aum((ListItemData*)(data + index * 36));
+                    Destruct((ListItemData*)(data + index * 36));
                 }
-                btp((uint)data);
+                free((uint)data);
                 *(int*)((byte*)array + 4) = 0;
             }
             capacity = 0;
@@ -209,7 +210,7 @@ unsafe partial class Module1
             }
             for (int index = nNewSize; index < size; index++)
             {
-                aum((ListItemData*)(data + index * 36));
+                Destruct((ListItemData*)(data + index * 36));
             }
         }
         else
@@ -221,25 +222,25 @@ unsafe partial class Module1
             }
             capacity = Math.Max(nNewSize, capacity + growBy);
             void* newData = @new((uint)(capacity * 36));
-            avt(newData, (uint)(capacity * 36), (void*)data, (uint)(size * 36));
-            btp((uint)data);
+            CheckedMemcpy(newData, (uint)(capacity * 36), (void*)data, (uint)(size * 36));
+            free((uint)data);
             *(int*)((byte*)array + 4) = (int)newData;
         }
         *(int*)((byte*)array + 8) = nNewSize;
         *(int*)((byte*)array + 12) = capacity;
     }
-    /// <summary>The main frame's message map: WM_GETMINMAXINFO to axo.</summary>
-    internal static AFX_MSGMAP* axc()
+    /// <summary>The main frame's message map: WM_GETMINMAXINFO to OnGetMinMaxInfo.</summary>
+    internal static AFX_MSGMAP* GetMainFrameMessageMap()
     {
         if (frameMessageMap == null)
         {
-            frameMessageMap = BEGIN_MESSAGE_MAP(0, 0x24, AfxSig_vMMI, (nint)(delegate*<CMainFrame*, tagMINMAXINFO*, void>)&axo);
+            frameMessageMap = BEGIN_MESSAGE_MAP(0, 0x24, AfxSig_vMMI, (nint)(delegate*<CMainFrame*, tagMINMAXINFO*, void>)&OnGetMinMaxInfo);
         }
         return frameMessageMap;
     }
-    internal static CMainFrame* axd(CMainFrame* frame)
+    internal static CMainFrame* Construct(CMainFrame* frame)
     {
-        *(int*)frame = ClassTable(ref frameTable, (nint)(delegate*<CMainFrame*, AFX_MSGMAP*>)&axb, 0);
+        *(int*)frame = ClassTable(ref frameTable, (nint)(delegate*<CMainFrame*, AFX_MSGMAP*>)&GetMessageMap, 0);
         return frame;
     }
     /// <summary>
@@ -251,25 +252,25 @@ unsafe partial class Module1
     {
         var app = (CPDFMergeSplitApp*)@new(512);
         *(int*)((byte*)AfxGetModuleState() + 4) = (int)app;
-        var frame = (CMainFrame*)awx();
+        var frame = (CMainFrame*)CreateMainFrameObject();
         byte* cs = (byte*)@new(48);
-        axk(frame, (tagCREATESTRUCTA*)cs);
+        PreCreateWindow(frame, (tagCREATESTRUCTA*)cs);
         int frameWindow = CreateWindowExA(0, "AfxFrameOrView", "PDFMergeSplit", *(uint*)(cs + 32), 0, 0, 0, 0, 0, 0, null, frame);
-        var view = (CPDFMergeSplitView*)aun();
+        var view = (CPDFMergeSplitView*)CreateViewObject();
         // AFX_WS_DEFAULT_VIEW, in the pane AFX_IDW_PANE_FIRST.
         *(uint*)(cs + 32) = 0x50800000;
-        auw(view, (tagCREATESTRUCTA*)cs);
+        PreCreateWindow(view, (tagCREATESTRUCTA*)cs);
         CreateWindowExA(0, "AfxFrameOrView", null, *(uint*)(cs + 32), 0, 0, 0, 0, frameWindow, 0xE900, null, view);
-        atk((CPDFMergeSplitDoc*)@new(128));
-        var dialog = awd((CDialogConvert*)@new(580));
+        OnNewDocument((CPDFMergeSplitDoc*)@new(128));
+        var dialog = Construct((CDialogConvert*)@new(580));
         // There are no dialog templates here: the ID only names the dialog.
-        arq((CDialog*)dialog, 130u, (CWnd*)frame);
+        Create((CDialog*)dialog, 130u, (CWnd*)frame);
         var exchange = (CDataExchange*)@new(8);
         *(int*)((byte*)exchange + 4) = (int)dialog;
-        awe(dialog, exchange);
-        awj(dialog);
+        DoDataExchange(dialog, exchange);
+        OnInitDialog(dialog);
         Console.ReadLine();
         SendMessageA(*(int*)((byte*)dialog + 232), 0x408, 0, 0);
-        return asd(app);
+        return ExitInstance(app);
     }
 }

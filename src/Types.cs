@@ -9,6 +9,5 @@ namespace PDFMerge
     struct CPDFMergeSplitDoc { }
     struct CPDFMergeSplitView { }
     struct CMainFrame { }
-    struct bw { }
     struct ListItemData { }
 }

@@ -62,8 +62,8 @@ unsafe partial class Module1
             return block;
         }
     }
-    /// <summary>operator delete: gives a block from @new back for reuse.</summary>
-    internal static void delete(void* pointer)
+    /// <summary>free: gives a block from @new back for reuse.</summary>
+    internal static void free(void* pointer)
     {
         if (pointer == null)
         {
@@ -80,9 +80,9 @@ unsafe partial class Module1
         }
     }
     /// <summary>free, for a block whose address is kept in an int slot.</summary>
-    internal static void btp(uint block)
+    internal static void free(uint block)
     {
-        delete((void*)block);
+        free((void*)block);
     }
     internal static void ___CxxCallUnwindDelDtor(delegate*<void*, void> destructor, void* pointer)
     {

@@ -32,11 +32,11 @@ unsafe partial class Module1
             return (CRuntimeClass*)record;
         }
     }
-    internal static CRuntimeClass* bud() => RuntimeClass("CDialog");
-    internal static CRuntimeClass* bxg() => RuntimeClass("CFileDialog");
-    internal static CRuntimeClass* bvv() => RuntimeClass("CDocument");
-    internal static CRuntimeClass* bwt() => RuntimeClass("CView");
-    internal static CRuntimeClass* bzu() => RuntimeClass("CFrameWndEx");
+    internal static CRuntimeClass* GetDialogClass() => RuntimeClass("CDialog");
+    internal static CRuntimeClass* GetFileDialogClass() => RuntimeClass("CFileDialog");
+    internal static CRuntimeClass* GetDocumentClass() => RuntimeClass("CDocument");
+    internal static CRuntimeClass* GetViewClass() => RuntimeClass("CView");
+    internal static CRuntimeClass* GetFrameWndExClass() => RuntimeClass("CFrameWndEx");
     internal static void* AfxGetModuleState()
     {
         if (moduleState == null)
@@ -50,34 +50,34 @@ unsafe partial class Module1
     {
     }
     /// <summary>CWinApp::ExitInstance: the exit code that the message loop ended with, 0 here.</summary>
-    internal static int buo(CWinAppEx* app) => 0;
+    internal static int ExitInstance(CWinAppEx* app) => 0;
     /// <summary>CDocument::OnNewDocument: a new document is not modified.</summary>
-    internal static int bvs(CDocument* document)
+    internal static int OnNewDocument(CDocument* document)
     {
         *(int*)((byte*)document + 72) = 0;
         return 1;
     }
-    internal static int bwm(CView* view, tagCREATESTRUCTA* cs) => 1;
-    internal static int byd(CFrameWndEx* frame, tagCREATESTRUCTA* cs) => 1;
-    internal static void bxo(CFrameWndEx* frame, tagMINMAXINFO* lpMMI)
+    internal static int PreCreateWindow(CView* view, tagCREATESTRUCTA* cs) => 1;
+    internal static int PreCreateWindow(CFrameWndEx* frame, tagCREATESTRUCTA* cs) => 1;
+    internal static void OnGetMinMaxInfo(CFrameWndEx* frame, tagMINMAXINFO* lpMMI)
     {
     }
     internal static int InterlockedIncrement(int* lpAddend) => Interlocked.Increment(ref *lpAddend);
     /// <summary>CDialog::OnInitDialog.</summary>
-    internal static int btx(CDialog* dialog) => 1;
+    internal static int OnInitDialog(CDialog* dialog) => 1;
     /// <summary>CDialog::Create by template name: the dialog's window, a child of the parent's.</summary>
-    internal static int arq(CDialog* dialog, ushort lpszTemplateName, CWnd* pParentWnd)
+    internal static int Create(CDialog* dialog, ushort lpszTemplateName, CWnd* pParentWnd)
     {
         int parent = pParentWnd == null ? 0 : *(int*)((byte*)pParentWnd + 32);
         CreateWindowExA(0, "#32770", null, 0x40000000, 0, 0, 0, 0, parent, 0, null, dialog);
         return 1;
     }
     /// <summary>CFileDialog::GetOFN: the OPENFILENAME inside the dialog object.</summary>
-    internal static void* ccm(CFileDialog* dialog) => (byte*)dialog + 120;
+    internal static void* GetOFN(CFileDialog* dialog) => (byte*)dialog + 120;
     internal static uint CommDlgExtendedError() => commDlgError;
     /// <summary>CFileDialog::DoModal: writes fileDialogSelection at lpstrFile in the explorer
     /// multi-select form when it fits in nMaxFile characters.</summary>
-    internal static int bxd(CFileDialog* dialog)
+    internal static int DoModal(CFileDialog* dialog)
     {
         commDlgError = 0;
         if (fileDialogSelection == null || fileDialogSelection.Length == 0)
@@ -94,7 +94,7 @@ unsafe partial class Module1
             }
         }
         byte[] text = Encoding.Default.GetBytes(string.Join("\0", parts) + "\0\0");
-        byte* ofn = (byte*)ccm(dialog);
+        byte* ofn = (byte*)GetOFN(dialog);
         if (text.Length > *(int*)(ofn + 32))
         {
             commDlgError = 12291;
@@ -123,35 +123,35 @@ unsafe partial class Module1
         }
     }
     /// <summary>CArchive::Write.</summary>
-    internal static void bvy(CArchive* ar, void* lpBuf, uint nMax)
+    internal static void Write(CArchive* ar, void* lpBuf, uint nMax)
     {
         ArchiveFile(ar).Write(new ReadOnlySpan<byte>(lpBuf, (int)nMax));
     }
     /// <summary>CArchive::Read: the bytes read, fewer at the end of the file.</summary>
-    internal static uint bvx(CArchive* ar, void* lpBuf, uint nMax)
+    internal static uint Read(CArchive* ar, void* lpBuf, uint nMax)
     {
         return (uint)ArchiveFile(ar).ReadAtLeast(new Span<byte>(lpBuf, (int)nMax), (int)nMax, false);
     }
     /// <summary>CArchive::WriteCount: below 0xFFFF in 2 bytes, else 0xFFFF and 4 bytes.</summary>
-    internal static void bwa(CArchive* ar, uint dwCount)
+    internal static void WriteCount(CArchive* ar, uint dwCount)
     {
         ushort escape = 0xFFFF;
         if (dwCount < escape)
         {
             escape = (ushort)dwCount;
         }
-        bvy(ar, &escape, 2);
+        Write(ar, &escape, 2);
         if (escape == 0xFFFF)
         {
-            bvy(ar, &dwCount, 4);
+            Write(ar, &dwCount, 4);
         }
     }
     /// <summary>CArchive::ReadCount; a file that ends first throws CArchiveException endOfFile (3).</summary>
-    internal static uint bvz(CArchive* ar)
+    internal static uint ReadCount(CArchive* ar)
     {
         ushort count = 0;
         uint wideCount = 0;
-        if (bvx(ar, &count, 2) != 2 || count == 0xFFFF && bvx(ar, &wideCount, 4) != 4)
+        if (Read(ar, &count, 2) != 2 || count == 0xFFFF && Read(ar, &wideCount, 4) != 4)
         {
             AfxThrowArchiveException(3, 0);
         }

@@ -27,6 +27,7 @@ struct CPane { }
 struct CMFCToolTipInfo { }
 struct CDumpContext { }
 struct CView { }
+struct CArray<TYPE> { }
 /// <summary>A class's message map: its base map's getter (or 0) and its entries.</summary>
 unsafe struct AFX_MSGMAP { internal nint pfnGetBaseMap; internal AFX_MSGMAP_ENTRY* lpEntries; }
 /// <summary>One entry; nSig says how pfn is called (Module1.AfxSig_*), and 0 ends the map.</summary>

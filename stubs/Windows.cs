@@ -119,7 +119,7 @@ unsafe partial class Module1
             {
                 line += $" min {*(int*)(info + 24)} x {*(int*)(info + 28)}";
             }
-            delete(info);
+            free(info);
         }
         Console.WriteLine(line);
         return hWnd;
@@ -192,24 +192,24 @@ unsafe partial class Module1
         Thread.Sleep((int)dwMilliseconds);
     }
     /// <summary>CWnd::GetStyle.</summary>
-    internal static uint btd(CWnd* window)
+    internal static uint GetStyle(CWnd* window)
     {
         return GetWindow(*(int*)((byte*)window + 32))?.Style ?? 0;
     }
     /// <summary>CStatic::PreSubclassWindow: nothing to do here.</summary>
-    internal static void btr(CWnd* window)
+    internal static void PreSubclassWindow(CWnd* window)
     {
     }
     /// <summary>CWnd::OnSize: the default handling does nothing here.</summary>
-    internal static void bsw(CWnd* window)
+    internal static void OnSize(CWnd* window)
     {
     }
     /// <summary>CWnd::OnSysColorChange: the default handling does nothing here.</summary>
-    internal static void bsv(CWnd* window)
+    internal static void OnSysColorChange(CWnd* window)
     {
     }
     /// <summary>CDC::FillSolidRect, on the DC's handle at +4.</summary>
-    internal static void bsy(CDC* dc, tagRECT* lpRect, uint clr)
+    internal static void FillSolidRect(CDC* dc, tagRECT* lpRect, uint clr)
     {
         int* rect = (int*)lpRect;
         GetGdi(*(int*)((byte*)dc + 4)).Drawn.Add(("fill", rect[0], rect[1], rect[2], rect[3], clr));
@@ -221,7 +221,7 @@ unsafe partial class Module1
         return 1;
     }
     /// <summary>SelectObject: selects h into the DC and returns what was selected.</summary>
-    internal static void* btf(uint hdc, void* h)
+    internal static void* SelectObject(uint hdc, void* h)
     {
         var gdi = GetGdi((int)hdc);
         int old = gdi.Selected;
@@ -229,16 +229,16 @@ unsafe partial class Module1
         return (void*)old;
     }
     /// <summary>CGdiObject::DeleteObject: releases the handle at +4.</summary>
-    internal static int btg(CGdiObject* obj)
+    internal static int DeleteObject(CGdiObject* obj)
     {
         int handle = *(int*)((byte*)obj + 4);
         *(int*)((byte*)obj + 4) = 0;
         return handle != 0 && gdiObjects.Remove(handle) ? 1 : 0;
     }
     /// <summary>CDC::DeleteDC: releases the DC at +4.</summary>
-    internal static int bte(CDC* dc)
+    internal static int DeleteDC(CDC* dc)
     {
-        return btg((CGdiObject*)dc);
+        return DeleteObject((CGdiObject*)dc);
     }
     /// <summary>Runs proc(param) on a new thread; the CWinThread holds the thread's handle at +4.</summary>
     internal static void* AfxBeginThread(delegate*<void*, uint> pfnThreadProc, void* pParam)

@@ -22,24 +22,24 @@ public unsafe class AppTests
         var app = (CPDFMergeSplitApp*)@new(512);
         At(AfxGetModuleState(), 4) = (int)app;
         Assert.True(AfxGetApp() == (CWinApp*)app);
-        Assert.Equal(0, asd(app));
+        Assert.Equal(0, ExitInstance(app));
     }
 
     [Fact]
     public void NewDocumentIsNotModified()
     {
         var document = (CPDFMergeSplitDoc*)@new(128);
-        atr((CDocument*)document, 1);
-        Assert.Equal(1, atk(document));
-        Assert.Equal(0, ats((CDocument*)document));
+        SetModifiedFlag((CDocument*)document, 1);
+        Assert.Equal(1, OnNewDocument(document));
+        Assert.Equal(0, IsModified((CDocument*)document));
     }
 
     [Fact]
     public void MainFrameSetsItsStyleAndMinimumSizeThroughItsMap()
     {
-        var frame = (CMainFrame*)awx();
+        var frame = (CMainFrame*)CreateMainFrameObject();
         var cs = (tagCREATESTRUCTA*)@new(48);
-        Assert.Equal(1, axk(frame, cs));
+        Assert.Equal(1, PreCreateWindow(frame, cs));
         Assert.Equal(0x00CF0010, At(cs, 32));
         int hWnd = CreateWindowExA(0, null, null, 0x00CF0010, 0, 0, 0, 0, 0, 0, null, frame);
         var info = @new(40);

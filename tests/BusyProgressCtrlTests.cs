@@ -9,7 +9,7 @@ public unsafe class BusyProgressCtrlTests
     /// <summary>A control made by its constructor and attached to a 220 x 20 window by DDX_Control.</summary>
     static CKCBusyProgressCtrl* Control(out int hWnd)
     {
-        var ctrl = aox((CKCBusyProgressCtrl*)@new(264));
+        var ctrl = Construct((CKCBusyProgressCtrl*)@new(264));
         DDX_Control(Exchange(@new(200)), 1001, (CWnd*)ctrl);
         hWnd = At(ctrl, 32);
         return ctrl;
@@ -45,7 +45,7 @@ public unsafe class BusyProgressCtrlTests
         At(ctrl, 196) = type;
         At(ctrl, 120) = step;
         At(ctrl, 124) = position;
-        apk(ctrl);
+        StepIt(ctrl);
         Assert.Equal(expected, At(ctrl, 124));
         Assert.Equal(expectedStep, At(ctrl, 120));
     }
@@ -68,7 +68,7 @@ public unsafe class BusyProgressCtrlTests
         int after = window.Invalidated;
         Thread.Sleep(300);
         Assert.Equal(after, window.Invalidated);
-        Assert.Equal(0xFFFFFFFFu, apn(null));
+        Assert.Equal(0xFFFFFFFFu, BusyThreadProc(null));
     }
 
     [Fact]
@@ -82,8 +82,8 @@ public unsafe class BusyProgressCtrlTests
         Assert.Equal(0, At(ctrl, 168));
         Assert.Equal(2, At(ctrl, 180));
         // Type and fill keep the direction and the fill outside busy mode.
-        aqk(ctrl, 4);
-        aql(ctrl, 2);
+        SetBusyType(ctrl, 4);
+        SetBusyFill(ctrl, 2);
         Assert.Equal(new[] { 4, 1, 1 }, new[] { At(ctrl, 196), At(ctrl, 120), At(ctrl, 200) });
         At(ctrl, 180) = 3;
         SendMessageA(hWnd, 0x406, 1, 0);
@@ -144,8 +144,8 @@ public unsafe class BusyProgressCtrlTests
         var rect = (CRect*)@new(16);
         At(rect, 8) = 220;
         At(rect, 12) = 20;
-        ape(ctrl, dc, rect);
-        apg(ctrl, dc, rect);
+        DrawBackground(ctrl, dc, rect);
+        DrawBlock(ctrl, dc, rect);
         Assert.Equal(new[] { ("fill", 0, 0, 220, 20, 0xF0F0F0u), ("rectangle", 0, 0, 220, 20, 0u) }, GetGdi(41).Drawn);
     }
 }

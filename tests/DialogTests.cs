@@ -10,12 +10,12 @@ public unsafe class DialogTests
     [Fact]
     public void ConvertDialogSetsUpAndStartsItsBusyBar()
     {
-        var dialog = awd((CDialogConvert*)@new(580));
-        awe(dialog, Exchange(dialog));
+        var dialog = Construct((CDialogConvert*)@new(580));
+        DoDataExchange(dialog, Exchange(dialog));
         byte* busy = (byte*)dialog + 200;
         Assert.Equal(1001, GetWindow(At(busy, 32)).Id);
         Assert.Equal(1000, GetWindow(At(dialog, 464 + 32)).Id);
-        Assert.Equal(1, awj(dialog));
+        Assert.Equal(1, OnInitDialog(dialog));
         Assert.True(pDialog == dialog);
         Assert.Equal(new[] { 250, -100, 100, 1, 20, 5, 1, 1 },
             new[] { At(busy, 176), At(busy, 184), At(busy, 188), At(busy, 144), At(busy, 116), At(busy, 204), At(busy, 200), At(busy, 196) });
@@ -29,13 +29,13 @@ public unsafe class DialogTests
     public void PropertiesDialogBindsItsFiveControls()
     {
         var dialog = (CDialogPDFProperties*)@new(764);
-        arj(dialog, Exchange(dialog));
+        DoDataExchange(dialog, Exchange(dialog));
         int[] ids = { 1020, 1021, 1022, 1023, 1012 }, offsets = { 184, 300, 416, 532, 648 };
         for (int i = 0; i < ids.Length; i++)
         {
             Assert.Equal(ids[i], GetWindow(At(dialog, offsets[i] + 32)).Id);
         }
-        Assert.Equal(0, ark(dialog)->lpEntries->nSig);
+        Assert.Equal(0, GetMessageMap(dialog)->lpEntries->nSig);
     }
 
     [Fact]
@@ -47,14 +47,14 @@ public unsafe class DialogTests
         var buffer = (byte*)@new(65535);
         At(dialog, 528) = (int)buffer;
         fileDialogSelection = new[] { "/pdf/a.pdf", "/pdf/b.pdf" };
-        Assert.Equal(1, awr(dialog));
+        Assert.Equal(1, DoModal(dialog));
         Assert.Equal(new[] { 0, 0, (int)buffer, 65535 },
-            new[] { At(dialog, 520), At(dialog, 524), At(ccm((CFileDialog*)dialog), 28), At(ccm((CFileDialog*)dialog), 32) });
+            new[] { At(dialog, 520), At(dialog, 524), At(GetOFN((CFileDialog*)dialog), 28), At(GetOFN((CFileDialog*)dialog), 32) });
         Assert.Equal("/pdf\0a.pdf\0b.pdf\0\0", Marshal.PtrToStringAnsi((nint)buffer, 18));
         fileDialogSelection = null;
-        Assert.Equal(2, awr(dialog));
+        Assert.Equal(2, DoModal(dialog));
         fileDialogSelection = new[] { "/pdf/" + new string('x', 70000) };
-        Assert.Equal(2, awr(dialog));
+        Assert.Equal(2, DoModal(dialog));
         Assert.Equal(12291u, CommDlgExtendedError());
     }
 
@@ -63,16 +63,16 @@ public unsafe class DialogTests
     {
         var list = (CListCtrl*)@new(116);
         var window = GetWindow(CreateWindowExA(0, "SysListView32", null, 0x50000000, 0, 0, 80, 60, 0, 0, null, list));
-        avx(list, 0, 70000);
+        SetColumnWidth(list, 0, 70000);
         Assert.Equal(70000 & 0xFFFF, window.ColumnWidths[0]);
         window.Font = 5;
-        avy((CWnd*)list, null, 1);
+        SetFont((CWnd*)list, null, 1);
         Assert.Equal(0, window.Font);
-        ara((CWnd*)list);
+        DisableWindow((CWnd*)list);
         Assert.Equal(0, window.Enabled);
-        arb((CWnd*)list);
+        EnableWindow((CWnd*)list);
         Assert.Equal(1, window.Enabled);
         window.ItemCount = 3;
-        Assert.Equal(3, avw(list));
+        Assert.Equal(3, GetItemCount(list));
     }
 }

@@ -12,7 +12,7 @@ static unsafe class Fields
     /// <summary>A CDataExchange for the dialog, whose window is made with CDialog::Create first.</summary>
     internal static CDataExchange* Exchange(void* dialog)
     {
-        arq((CDialog*)dialog, 130u, null);
+        Create((CDialog*)dialog, 130u, null);
         var exchange = (CDataExchange*)@new(8);
         At(exchange, 4) = (int)dialog;
         return exchange;
