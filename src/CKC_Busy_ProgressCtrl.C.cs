@@ -18,7 +18,7 @@ unsafe partial class Module1
     }
     internal static void DrawBlock(CKCBusyProgressCtrl* ctrl, CDC* dc, CRect* rect)
     {
-        Rectangle(*(int*)((byte*)dc + 4), *(int*)rect, *(int*)((byte*)rect + (nint)4), *(int*)((byte*)rect + (nint)8), *(int*)((byte*)rect + (nint)12));
+        Rectangle(*(int*)((byte*)dc + 4), *(int*)rect, *(int*)((byte*)rect + 4), *(int*)((byte*)rect + 8), *(int*)((byte*)rect + 12));
     }
     /// <summary>
     /// After a resize, the cached client rect is refreshed, and any memory DC gets its old bitmap
@@ -50,8 +50,8 @@ unsafe partial class Module1
     }
     /// <summary>
     /// Advances the animation one step. In state 1 the position is first kept inside [0, limit-1].
-    /// Fill mode 1 uses the range field at 116 as the limit, fill mode 2 uses the product kept at
-    /// 208, and any other mode leaves the limit at 0.
+    /// Fill mode 1 uses the number of blocks at 116 as the limit, fill mode 2 uses the product kept
+    /// at 208, and any other mode leaves the limit at 0.
     /// </summary>
     internal static void StepIt(CKCBusyProgressCtrl* ctrl)
     {
@@ -79,7 +79,7 @@ unsafe partial class Module1
             // 0 it turns to +1. With a limit of 20 the position runs 0..19 and back.
             case 1:
                 position = *(int*)((byte*)ctrl + 124);
-                if (position >= (int)(limit - 1))
+                if (position >= limit - 1)
                 {
                     *(int*)((byte*)ctrl + 120) = -1;
                 }
@@ -91,7 +91,7 @@ unsafe partial class Module1
             // Type 2 wraps forward. Setting -1 at the last cell means the step below makes it 0
             // again.
             case 2:
-                if (*(int*)((byte*)ctrl + 124) == (int)(limit - 1))
+                if (*(int*)((byte*)ctrl + 124) == limit - 1)
                 {
                     *(int*)((byte*)ctrl + 124) = -1;
                 }
@@ -107,7 +107,7 @@ unsafe partial class Module1
             }
         }
         *(int*)((byte*)ctrl + 124) += *(int*)((byte*)ctrl + 120);
-        InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
+        InvalidateRect(*(int*)((byte*)ctrl + 32), null, 1);
     }
     /// <summary>
     /// Thread procedure for the busy animation. A null parameter returns 0xFFFFFFFF before any
@@ -117,29 +117,29 @@ unsafe partial class Module1
     {
         if (pParam == null)
         {
-            return 4294967295;
+            return uint.MaxValue;
         }
         int limit;
         int controlType;
         void* delay;
         // If another loop already has the running flag set, wait here until it clears. The check
         // and the set that follows are separate steps, not one atomic operation.
-        if (*(byte*)((byte*)pParam + (nint)172) != 0)
+        if (*(byte*)((byte*)pParam + 172) != 0)
         {
-            delay = (void*)((byte*)pParam + (nint)176);
+            delay = (byte*)pParam + 176;
             do
             {
                 Sleep(*(uint*)delay);
             }
-            while (*(byte*)((byte*)pParam + (nint)172) != 0);
+            while (*(byte*)((byte*)pParam + 172) != 0);
         }
-        *((byte*)pParam + (nint)172) = 1;
+        *((byte*)pParam + 172) = 1;
         int position;
         int fillMode;
         void* window;
-        void* flags = (void*)((byte*)pParam + (nint)180);
-        window = (void*)((byte*)pParam + (nint)32);
-        delay = (void*)((byte*)pParam + (nint)176);
+        void* flags = (byte*)pParam + 180;
+        window = (byte*)pParam + 32;
+        delay = (byte*)pParam + 176;
         // Each pass does the same step-and-bounce as StepIt, asks for a repaint, then sleeps for the
         // delay. A delay of zero makes the loop spin without pausing.
         do
@@ -147,52 +147,52 @@ unsafe partial class Module1
             limit = 0;
             if ((*(int*)flags & 1) != 0)
             {
-                fillMode = *(int*)((byte*)pParam + (nint)200);
+                fillMode = *(int*)((byte*)pParam + 200);
                 if (fillMode != 1)
                 {
                     if (fillMode == 2)
                     {
-                        limit = *(int*)((byte*)pParam + (nint)208);
+                        limit = *(int*)((byte*)pParam + 208);
                     }
                 }
                 else
                 {
-                    limit = *(int*)((byte*)pParam + (nint)116);
+                    limit = *(int*)((byte*)pParam + 116);
                 }
-                controlType = *(int*)((byte*)pParam + (nint)196);
+                controlType = *(int*)((byte*)pParam + 196);
                 switch (controlType)
                 {
                 case 1:
-                    position = *(int*)((byte*)pParam + (nint)124);
-                    if (position >= (int)(limit - 1))
+                    position = *(int*)((byte*)pParam + 124);
+                    if (position >= limit - 1)
                     {
-                        *(int*)((byte*)pParam + (nint)120) = -1;
+                        *(int*)((byte*)pParam + 120) = -1;
                     }
                     if (position <= 0)
                     {
-                        *(int*)((byte*)pParam + (nint)120) = 1;
+                        *(int*)((byte*)pParam + 120) = 1;
                     }
                     break;
                 case 2:
-                    if (*(int*)((byte*)pParam + (nint)124) == (int)(limit - 1))
+                    if (*(int*)((byte*)pParam + 124) == limit - 1)
                     {
-                        *(int*)((byte*)pParam + (nint)124) = -1;
+                        *(int*)((byte*)pParam + 124) = -1;
                     }
                     break;
                 case 4:
-                    if (*(int*)((byte*)pParam + (nint)124) == 0)
+                    if (*(int*)((byte*)pParam + 124) == 0)
                     {
-                        *(int*)((byte*)pParam + (nint)124) = limit;
+                        *(int*)((byte*)pParam + 124) = limit;
                     }
                     break;
                 }
             }
-            *(int*)((byte*)pParam + (nint)124) += *(int*)((byte*)pParam + (nint)120);
-            InvalidateRect(*(int*)window, (void*)0, 1);
+            *(int*)((byte*)pParam + 124) += *(int*)((byte*)pParam + 120);
+            InvalidateRect(*(int*)window, null, 1);
             Sleep(*(uint*)delay);
         }
-        while (*(byte*)((byte*)pParam + (nint)172) != 0);
-        *((byte*)pParam + (nint)172) = 0;
+        while (*(byte*)((byte*)pParam + 172) != 0);
+        *((byte*)pParam + 172) = 0;
         return 0;
     }
     /// <summary>
@@ -211,17 +211,15 @@ unsafe partial class Module1
             }
             else
             {
-                int start;
                 if (*(int*)((byte*)ctrl + 200) != 2)
                 {
-                    start = *(int*)((byte*)ctrl + 116);
+                    position = *(int*)((byte*)ctrl + 116);
                 }
                 else
                 {
-                    // Fill mode 2 starts at count*range. For example, 5 * 20 gives 100.
-                    start = *(int*)((byte*)ctrl + 204) * *(int*)((byte*)ctrl + 116);
+                    // Fill mode 2 starts at granularity * blocks. For example, 5 * 20 gives 100.
+                    position = *(int*)((byte*)ctrl + 204) * *(int*)((byte*)ctrl + 116);
                 }
-                position = start;
             }
             *(int*)((byte*)ctrl + 124) = position;
             int step = 1;
@@ -229,8 +227,7 @@ unsafe partial class Module1
             {
                 step = -step;
             }
-            int direction = step;
-            *(int*)((byte*)ctrl + 120) = direction;
+            *(int*)((byte*)ctrl + 120) = step;
         }
         else
         {
@@ -246,7 +243,7 @@ unsafe partial class Module1
     {
         *(int*)((byte*)ctrl + 116) = (int)wParam;
         Recalc(ctrl);
-        InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
+        InvalidateRect(*(int*)((byte*)ctrl + 32), null, 1);
         return 0;
     }
     /// <summary>
@@ -256,15 +253,15 @@ unsafe partial class Module1
     internal static int OnSetCurPos(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         *(int*)((byte*)ctrl + 124) = (int)wParam;
-        InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
-        InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
+        InvalidateRect(*(int*)((byte*)ctrl + 32), null, 1);
+        InvalidateRect(*(int*)((byte*)ctrl + 32), null, 1);
         return 0;
     }
     internal static int OnSetIBPad(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         *(int*)((byte*)ctrl + 144) = (int)wParam;
         Recalc(ctrl);
-        InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
+        InvalidateRect(*(int*)((byte*)ctrl + 32), null, 1);
         return 0;
     }
     internal static int OnSetSpeed(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
@@ -309,7 +306,7 @@ unsafe partial class Module1
     internal static int OnStepIt(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         StepIt(ctrl);
-        InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
+        InvalidateRect(*(int*)((byte*)ctrl + 32), null, 1);
         return 0;
     }
     /// <summary>
@@ -337,7 +334,7 @@ unsafe partial class Module1
     }
     /// <summary>
     /// Fill mode changes apply only in state 1. The position is reset each time, and mode 2 also
-    /// recomputes count*range.
+    /// recomputes granularity * blocks.
     /// </summary>
     internal static int OnSetBusyFill(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
@@ -381,31 +378,31 @@ unsafe partial class Module1
     internal static int OnSetColBkg(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         *(int*)((byte*)ctrl + 212) = (int)wParam;
-        InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
+        InvalidateRect(*(int*)((byte*)ctrl + 32), null, 1);
         return 0;
     }
     internal static int OnSetColBFace(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         *(int*)((byte*)ctrl + 216) = (int)wParam;
-        InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
+        InvalidateRect(*(int*)((byte*)ctrl + 32), null, 1);
         return 0;
     }
     internal static int OnSetColBEdge(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         *(int*)((byte*)ctrl + 220) = (int)wParam;
-        InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
+        InvalidateRect(*(int*)((byte*)ctrl + 32), null, 1);
         return 0;
     }
     internal static int OnSetColBFaceHi(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         *(int*)((byte*)ctrl + 224) = (int)wParam;
-        InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
+        InvalidateRect(*(int*)((byte*)ctrl + 32), null, 1);
         return 0;
     }
     internal static int OnSetColBEdgeHi(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
         *(int*)((byte*)ctrl + 228) = (int)wParam;
-        InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
+        InvalidateRect(*(int*)((byte*)ctrl + 32), null, 1);
         return 0;
     }
     internal static int OnRecalc(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
@@ -424,22 +421,13 @@ unsafe partial class Module1
     /// </summary>
     internal static int OnUseSysCol(CKCBusyProgressCtrl* ctrl, uint wParam, int lParam)
     {
-        int flag;
-        if (wParam == 0)
-        {
-            flag = 0;
-        }
-        else
-        {
-            flag = 1;
-        }
-        bool useSystemColor = flag != 0;
+        bool useSystemColor = wParam != 0;
         *(bool*)((byte*)ctrl + 192) = useSystemColor;
         if (useSystemColor)
         {
             *(int*)((byte*)ctrl + 212) = (int)GetSysColor(15);
         }
-        InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
+        InvalidateRect(*(int*)((byte*)ctrl + 32), null, 1);
         return 0;
     }
     /// <summary>
@@ -451,7 +439,7 @@ unsafe partial class Module1
         if (*(byte*)((byte*)ctrl + 192) != 0)
         {
             *(int*)((byte*)ctrl + 212) = (int)GetSysColor(15);
-            InvalidateRect(*(int*)((byte*)ctrl + 32), (void*)0, 1);
+            InvalidateRect(*(int*)((byte*)ctrl + 32), null, 1);
         }
     }
     internal static void SetBusyType(CKCBusyProgressCtrl* ctrl, int nType)
@@ -490,7 +478,7 @@ unsafe partial class Module1
     }
     internal static int Width(CRect* rect)
     {
-        return *(int*)((byte*)rect + (nint)8) - *(int*)rect;
+        return *(int*)((byte*)rect + 8) - *(int*)rect;
     }
     internal static void Serialize(CObject* obj, CArchive* ar)
     {
@@ -518,11 +506,11 @@ unsafe partial class Module1
     }
     internal static void DoDataExchange(CDialogPDFProperties* dialog, CDataExchange* pDX)
     {
-        DDX_Control(pDX, 1020, (CWnd*)((byte*)dialog + (nint)184));
-        DDX_Control(pDX, 1021, (CWnd*)((byte*)dialog + (nint)300));
-        DDX_Control(pDX, 1022, (CWnd*)((byte*)dialog + (nint)416));
-        DDX_Control(pDX, 1023, (CWnd*)((byte*)dialog + (nint)532));
-        DDX_Control(pDX, 1012, (CWnd*)((byte*)dialog + (nint)648));
+        DDX_Control(pDX, 1020, (CWnd*)((byte*)dialog + 184));
+        DDX_Control(pDX, 1021, (CWnd*)((byte*)dialog + 300));
+        DDX_Control(pDX, 1022, (CWnd*)((byte*)dialog + 416));
+        DDX_Control(pDX, 1023, (CWnd*)((byte*)dialog + 532));
+        DDX_Control(pDX, 1012, (CWnd*)((byte*)dialog + 648));
     }
     internal static AFX_MSGMAP* GetMessageMap(CDialogPDFProperties* dialog)
     {
@@ -673,7 +661,7 @@ unsafe partial class Module1
     }
     internal static void* aui(CDocument.CDocumentAdapter* adapter)
     {
-        return (void*)*(int*)((byte*)adapter + (nint)8);
+        return (void*)*(int*)((byte*)adapter + 8);
     }
     internal static int AddRef(ATL.IDocument* document)
     {
@@ -704,7 +692,7 @@ unsafe partial class Module1
         {
             if (!constructed)
             {
-                ___CxxCallUnwindDelDtor((delegate*<void*, void>)&delete, (void*)memory);
+                ___CxxCallUnwindDelDtor((delegate*<void*, void>)&delete, memory);
             }
         }
         return (CObject*)view;
@@ -945,7 +933,7 @@ unsafe partial class Module1
     internal static int SetColumnWidth(CListCtrl* list, int nCol, int cx)
     {
         // LVM_SETCOLUMNWIDTH. Only the low 16 bits of the width are sent.
-        return (int)SendMessageA(*(int*)((byte*)list + 32), 4126, (uint)nCol, (ushort)cx);
+        return SendMessageA(*(int*)((byte*)list + 32), 4126, (uint)nCol, (ushort)cx);
     }
     internal static void SetFont(CWnd* window, CFont* pFont, int bRedraw)
     {
@@ -967,8 +955,8 @@ unsafe partial class Module1
     }
     internal static void DoDataExchange(CDialogConvert* dialog, CDataExchange* pDX)
     {
-        DDX_Control(pDX, 1000, (CWnd*)((byte*)dialog + (nint)464));
-        DDX_Control(pDX, 1001, (CWnd*)((byte*)dialog + (nint)200));
+        DDX_Control(pDX, 1000, (CWnd*)((byte*)dialog + 464));
+        DDX_Control(pDX, 1001, (CWnd*)((byte*)dialog + 200));
     }
     internal static void awh(CDialogConvert* dialog)
     {
@@ -985,21 +973,21 @@ unsafe partial class Module1
         OnInitDialog((CDialog*)dialog);
         pDialog = dialog;
         *(int*)((byte*)dialog + 376) = 250;
-        CDialogConvert* progress = (CDialogConvert*)((byte*)dialog + (nint)200);
+        CKCBusyProgressCtrl* progress = (CKCBusyProgressCtrl*)((byte*)dialog + 200);
         *(int*)((byte*)progress + 184) = -100;
         *(int*)((byte*)progress + 188) = 100;
         *(int*)((byte*)progress + 144) = 1;
-        Recalc((CKCBusyProgressCtrl*)progress);
+        Recalc(progress);
         *(int*)((byte*)progress + 116) = 20;
-        Recalc((CKCBusyProgressCtrl*)progress);
+        Recalc(progress);
         *(int*)((byte*)progress + 204) = 5;
-        SetBusyFill((CKCBusyProgressCtrl*)progress, *(int*)((byte*)progress + 200));
+        SetBusyFill(progress, *(int*)((byte*)progress + 200));
         // SetBusyFill only applies in state 1. In any other state these calls leave the fill and type
         // unchanged.
-        SetBusyFill((CKCBusyProgressCtrl*)progress, 1);
-        SetBusyType((CKCBusyProgressCtrl*)progress, 1);
+        SetBusyFill(progress, 1);
+        SetBusyType(progress, 1);
         // Starts the animation after all settings are in place.
-        StartBusy((CKCBusyProgressCtrl*)progress);
+        StartBusy(progress);
         return 1;
     }
     internal static CRuntimeClass* GetFECFileDialogBaseClass()
@@ -1017,20 +1005,20 @@ unsafe partial class Module1
     internal static int DoModal(CFECFileDialog* dialog)
     {
         int result;
-        uint buffer = *(uint*)((byte*)dialog + (nint)524);
+        uint buffer = *(uint*)((byte*)dialog + 524);
         if (buffer != 0)
         {
             free(buffer);
-            *(int*)((byte*)dialog + (nint)524) = 0;
-            free(*(uint*)((byte*)dialog + (nint)520));
-            *(int*)((byte*)dialog + (nint)520) = 0;
+            *(int*)((byte*)dialog + 524) = 0;
+            free(*(uint*)((byte*)dialog + 520));
+            *(int*)((byte*)dialog + 520) = 0;
         }
-        *(int*)((byte*)GetOFN((CFileDialog*)dialog) + (nint)28) = *(int*)((byte*)dialog + (nint)528);
-        *(int*)((byte*)GetOFN((CFileDialog*)dialog) + (nint)32) = 65535;
+        *(int*)((byte*)GetOFN((CFileDialog*)dialog) + 28) = *(int*)((byte*)dialog + 528);
+        *(int*)((byte*)GetOFN((CFileDialog*)dialog) + 32) = 65535;
         result = DoModal((CFileDialog*)dialog);
         // FNERR_BUFFERTOOSMALL (12291) with a buffer already filled by this dialog is treated as
         // IDOK, so a large multi-file selection is not lost as a cancel.
-        if (result == 2 && CommDlgExtendedError() == 12291 && *(int*)((byte*)dialog + (nint)524) != 0)
+        if (result == 2 && CommDlgExtendedError() == 12291 && *(int*)((byte*)dialog + 524) != 0)
         {
             result = 1;
         }
@@ -1065,7 +1053,7 @@ unsafe partial class Module1
         {
             if (!constructed)
             {
-                ___CxxCallUnwindDelDtor((delegate*<void*, void>)&delete, (void*)memory);
+                ___CxxCallUnwindDelDtor((delegate*<void*, void>)&delete, memory);
             }
         }
         return (CObject*)frame;
@@ -1087,7 +1075,7 @@ unsafe partial class Module1
         {
             return 0;
         }
-        *(int*)((byte*)cs + (nint)32) = 13565968;
+        *(int*)((byte*)cs + 32) = 13565968;
         return 1;
     }
     /// <summary>
@@ -1096,8 +1084,8 @@ unsafe partial class Module1
     /// </summary>
     internal static void OnGetMinMaxInfo(CMainFrame* frame, tagMINMAXINFO* lpMMI)
     {
-        *(int*)((byte*)lpMMI + (nint)24) = 900;
-        *(int*)((byte*)lpMMI + (nint)28) = 600;
+        *(int*)((byte*)lpMMI + 24) = 900;
+        *(int*)((byte*)lpMMI + 28) = 600;
         OnGetMinMaxInfo((CFrameWndEx*)frame, lpMMI);
     }
     internal static int OnCloseDockingPane(CFrameWndEx* frame, CDockablePane* pane)
