@@ -56,8 +56,10 @@ unsafe partial class Module1
         {
             delegate*<CKCBusyProgressCtrl*, uint, int, int>[] handlers =
             {
-                &OnSetNumSteps, &OnSetCurPos, &OnSetIBPad, &OnSetSpeed, &OnSetRange, &OnSetMode, &OnStartBusy, &OnEndBusy, &OnStepIt, &OnSetBusyType,
-                &OnSetBusyFill, &OnSetGranularity, &OnSetColBkg, &OnSetColBFace, &OnSetColBEdge, &OnSetColBFaceHi, &OnSetColBEdgeHi, &OnRecalc, &OnReset, &OnUseSysCol
+                &OnSetNumSteps, &OnSetCurPos, &OnSetIBPad, &OnSetSpeed, &OnSetRange,
+                &OnSetMode, &OnStartBusy, &OnEndBusy, &OnStepIt, &OnSetBusyType,
+                &OnSetBusyFill, &OnSetGranularity, &OnSetColBkg, &OnSetColBFace, &OnSetColBEdge,
+                &OnSetColBFaceHi, &OnSetColBEdgeHi, &OnRecalc, &OnReset, &OnUseSysCol
             };
             var entries = new List<nint>();
             for (int i = 0; i < handlers.Length; i++)

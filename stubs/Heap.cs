@@ -1,4 +1,4 @@
-// Stand-in for the C runtime heap (operator new/delete, free), the unwind helper, memcpy_s and
+// Stand-in for the C runtime heap (operator new, free), the unwind helper, memcpy_s and
 // memmove_s, and MFC's exception throwers. Blocks come from one region below 2 GB so that the
 // program's 32-bit int slots can hold their addresses.
 using System;
